@@ -1,0 +1,1322 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+
+
+namespace Barcode.QRCode2
+{
+	#region QRCode Matrix
+	/// <summary>
+	/// QRMatrix = QR Code symbol matrix
+	/// 
+	/// This file is part of QRCode10
+	/// </summary>
+	internal class QRMatrix
+	{
+		#region QRCode Specific Static Field
+
+		/// <summary>
+		/// non valid value
+		/// </summary>
+		private static int QR_VALUE_0 = -1;
+		/// <summary>
+		/// data module, white
+		/// </summary>
+		private static int QR_VALUE_1 = 0;
+		/// <summary>
+		/// data module, black
+		/// </summary>
+		private static int QR_VALUE_2 = 16;
+		/// <summary>
+		/// timing pattern, white
+		/// </summary>
+		private static int QR_TIMING_W = 1;
+		/// <summary>
+		/// timing pattern, black
+		/// </summary>
+		private static int QR_TIMING_B = 32;
+		/// <summary>
+		/// separator and alignment pattern, white
+		/// </summary>
+		private static int QR_ALIGN_W = 3;
+		/// <summary>
+		/// alignment pattern, black
+		/// </summary>
+		private static int QR_ALIGN_B = 48;
+		/// <summary>
+		/// finder pattern, white
+		/// </summary>
+		private static int QR_FINDER_W = 4;
+		/// <summary>
+		/// finder pattern, black
+		/// </summary>
+		private static int QR_FINDER_B = 64;
+		/// <summary>
+		/// format information, white
+		/// </summary>
+		private static int QR_FORMAT_W = 5;
+		/// <summary>
+		/// format information, black
+		/// </summary>
+		private static int QR_FORMAT_B = 80;
+		/// <summary>
+		/// version information, white
+		/// </summary>
+		private static int QR_VERSION_W = 6;
+		/// <summary>
+		/// version information, black
+		/// </summary>
+		private static int QR_VERSION_B = 96;
+
+		/// <summary>
+		/// coordinates of calibration modules
+		/// </summary>
+		private int[][] QR_LOCATE_F = new int [][]
+						{ new int[1],
+						new int[]{ 1,0 },
+						new int[]{ 2,1,6,18 },
+						new int[]{ 3,1,6,22 },
+						new int[]{ 4,1,6,26 },
+						new int[]{ 5,1,6,30 },
+						new int[]{ 6,1,6,34 },
+						new int[]{ 7,6,6,22,38 },
+						new int[]{ 8,6,6,24,42 },
+						new int[]{ 9,6,6,26,46 },
+						new int[]{ 10,6,6,28,50 },
+						new int[]{ 11,6,6,30,54 },
+						new int[]{ 12,6,6,32,58 },
+						new int[]{ 13,6,6,34,62 },
+						new int[]{ 14,13,6,26,46,66 },
+						new int[]{ 15,13,6,26,48,70 },
+						new int[]{ 16,13,6,26,50,74 },
+						new int[]{ 17,13,6,30,54,78 },
+						new int[]{ 18,13,6,30,56,82 },
+						new int[]{ 19,13,6,30,58,86 },
+						new int[]{ 20,13,6,34,62,90 },
+						new int[]{ 21,22,6,28,50,72,94}, 
+						new int[]{ 22,22,6,26,50,74,98 },
+						new int[]{ 23,22,6,30,54,78,102 },
+						new int[]{ 24,22,6,28,54,80,106 },
+						new int[]{ 25,22,6,32,58,84,110 },
+						new int[]{ 26,22,6,30,58,86,114 },
+						new int[]{ 27,22,6,34,62,90,118 },
+						new int[]{ 28,33,6,26,50,74,98,122 },
+						new int[]{ 29,33,6,30,54,78,102,126 },
+						new int[]{ 30,33,6,26,52,78,104,130 },
+						new int[]{ 31,33,6,30,56,82,108,134 },
+						new int[]{ 32,33,6,34,60,86,112,138 },
+						new int[]{ 33,33,6,30,58,86,114,142 },
+						new int[]{ 34,33,6,34,62,90,118,146 },
+						new int[]{ 35,46,6,30,54,78,102,126,150 },
+						new int[]{ 36,46,6,24,50,76,102,128,154 },
+						new int[]{ 37,46,6,28,54,80,106,132,158 },
+						new int[]{ 38,46,6,32,58,84,110,136,162 },
+						new int[]{ 39,46,6,26,54,82,110,138,166 },
+						new int[]{ 40,46,6,30,58,86,114,142,170 }
+						};
+
+		/// <summary>
+		/// format info color patterns
+		/// </summary>
+		private string[] qrFormatPatterns = new string[]
+		{ 
+			"101010000010010",
+			"101000100100101",
+			"101111001111100",
+			"101101101001011",
+			"100010111111001",
+			"100000011001110",
+			"100111110010111",
+			"100101010100000",
+			"111011111000100",
+			"111001011110011",
+			"111110110101010",
+			"111100010011101",
+			"110011000101111",
+			"110001100011000",
+			"110110001000001",
+			"110100101110110",
+			"001011010001001",
+			"001001110111110",
+			"001110011100111",
+			"001100111010000",
+			"000011101100010",
+			"000001001010101",
+			"000110100001100",
+			"000100000111011",
+			"011010101011111",
+			"011000001101000",
+			"011111100110001",
+			"011101000000110",
+			"010010010110100",
+			"010000110000011",
+			"010111011011010",
+			"010101111101101"
+		};
+		/// <summary>
+		/// version info patterns (from version 7)
+		/// </summary>
+		private int[] qrGoodPatterns = new int[]{ 
+													31892,
+													34236,
+													39577,
+													42195,
+													48118,
+													51042,
+													55367,
+													58893,
+													63784,
+													68472,
+													70749,
+													76311,
+													79154,
+													84390,
+													87683,
+													92361,
+													96236,
+													102084,
+													102881,
+													110507,
+													110734,
+													117786,
+													119615,
+													126325,
+													127568,
+													133589,
+													136944,
+													141498,
+													145311,
+													150283,
+													152622,
+													158308,
+													161089,
+													167017
+												};
+
+		#endregion
+
+		/// <summary>
+		/// pixel array
+		/// </summary>
+		private int[][] vals;
+		/// <summary>
+		/// code version
+		/// </summary>
+		private int version;
+		/// <summary>
+		/// width of the symbol
+		/// </summary>
+		private int width;
+		/// <summary>
+		/// height of the symbol
+		/// </summary>
+		private int height;
+
+
+		#region Constructor
+
+		/// <summary>
+		/// Initialize the symbol and draw the function patterns that will apply the whole life of this symbol
+		/// </summary>
+		/// <param name="width">width of the symbol</param>
+		/// <param name="height">height of the symbol</param>
+		/// <param name="version">version of the symbol</param>
+		public QRMatrix (int width, int height, int version)
+		{
+			// The version selects a row in QR_LOCATE_F and the version-information pattern, so it
+			// must be between 1 and 40.
+			this.version = version;
+			vals = new int[width][];
+			for (int i=0; i<width; i++)
+			{
+				// Every module starts as QR_VALUE_0, meaning "not yet assigned". PlaceDataBits
+				// later fills exactly the modules that are still in this state.
+				vals[i] = new int[height];
+				for (int j=0; j<height; j++)
+					vals[i][j] = QR_VALUE_0;
+			}
+			this.height = height;
+			this.width = width;
+			for (int k=0; k<width; k++)
+			{
+				for (int l=0; l<height; l++)
+					vals[k][l] = QR_VALUE_0;	//point
+			}
+			// Drawing order matters. The finders come first so that drawAlignmentPattern can
+			// detect them and skip alignment centers that overlap them.
+			drawFinderPattern (0, 0); 			// upper left corner
+			// These lines are the white separators on the inner edges of each finder. They use the
+			// alignment-white value, which data placement and masking never overwrite.
+			drawBox (7,0,7,7,QR_ALIGN_W);
+			drawBox (0,7,7,7,QR_ALIGN_W);
+			drawFinderPattern (width-7, 0);
+			drawBox (width-8,0,width-8,7,QR_ALIGN_W);
+			drawBox (width-8,7,width-1,7,QR_ALIGN_W);
+			drawFinderPattern (0, height-7);
+			drawBox (7,height-8,7,height-1,QR_ALIGN_W);
+			drawBox (0,height-8,7,height-8,QR_ALIGN_W);
+			drawAlignmentPattern (version);
+			// Format and version areas are first reserved with all-white placeholders so that data
+			// placement skips them. The real bits are written in SelectMaskAndFormat.
+			WriteFormatInfo(vals, -1);
+			WriteVersionInfo(version,true);
+			// Timing patterns run along row and column 6, between the separators. Even positions
+			// are dark, so the pattern both starts and ends dark next to the finders.
+			for (int i1 = 8; i1 < width - 8; i1++)
+				if (i1 % 2 == 0)
+					SetModule (i1, 6,QR_TIMING_B);
+				else
+					SetModule (i1, 6,QR_TIMING_W);
+			
+			for (int j1 = 8; j1 < height - 8; j1++)
+				if (j1 % 2 == 0)
+					SetModule (6, j1,QR_TIMING_B);
+				else
+					SetModule (6, j1,QR_TIMING_W);
+		} //QRMatrix
+
+
+		/// <summary>
+		/// Set a module value
+		/// </summary>
+		/// <param name="x">column</param>
+		/// <param name="y">row</param>
+		/// <param name="value">module value</param>
+		public void SetModule (int x, int y, int value)
+		{
+			this.SetModule (vals, x, y, value);
+		} //SetModule
+
+
+		/// <summary>
+		/// Set a module value in the given matrix
+		/// </summary>
+		private void SetModule (int[][] matrix, int x, int y, int value)
+		{
+			matrix[x][y] = value;
+		} //SetModule
+
+
+		/// <summary>
+		/// Get a module value
+		/// </summary>
+		public int GetModule (int x, int y)
+		{
+			return vals[x][y];
+		} //GetModule
+
+
+		/// <summary>
+		/// Draw a finder pattern on a specific place
+		/// </summary>
+		/// <param name="x">left</param>
+		/// <param name="y">top</param>
+		private void drawFinderPattern (int x, int y)
+		{
+			// This produces concentric 7x7 dark, 5x5 light and 3x3 dark squares. Each call
+			// overwrites the inside of the previous one.
+			drawBoxWithCenter (x,y,x+6,y+6,QR_FINDER_B);
+			drawBoxWithCenter (x+1,y+1,x+5,y+5,QR_FINDER_W);
+			drawBoxWithCenter (x+2,y+2,x+4,y+4,QR_FINDER_B);
+		} //drawFinderPattern
+
+
+		/// <summary>
+		/// Draw an alignment box on a specific place
+		/// </summary>
+		/// <param name="x">left</param>
+		/// <param name="y">top</param>
+		private void drawBox (int x, int y)
+		{
+			// This produces a 5x5 alignment pattern: a dark ring, a light ring and a dark center,
+			// with (x, y) as its top-left corner.
+			drawBoxWithCenter (x,y,x+4,y+4,QR_ALIGN_B);
+			drawBoxWithCenter (x+1,y+1,x+3,y+3,QR_ALIGN_W);
+			drawBoxWithCenter (x+2,y+2,x+2,y+2,QR_ALIGN_B);
+		} //drawBox
+
+
+		/// <summary>
+		/// Draw alignment patterns according to the version
+		/// </summary>
+		/// <param name="version">version of the symbol</param>
+		private void drawAlignmentPattern (int version)
+		{
+			// Each row holds the version, a second number that is not used here, and then the
+			// alignment center coordinates from index 2 onward. The pattern is placed at every
+			// pairing of two centers. For version 1 the row has no centers, so nothing is drawn.
+			int[] pattern = QR_LOCATE_F[version];
+			for(int i=2;i<pattern.GetLength(0);i++)
+				for(int j=2;j<pattern.GetLength(0);j++)
+					if(vals[pattern[j]][pattern[i]]!=QR_FINDER_W && vals[pattern[j]][pattern[i]]!=QR_FINDER_B)
+						drawBox(pattern[j]+1-3,pattern[i]+1-3);
+		} //drawAlignmentPattern
+
+
+		/// <summary>
+		/// check if the 2x2 block starting at the module has a single color
+		/// </summary>
+		/// <param name="x">row module</param>
+		/// <param name="y">col module</param>
+		/// <param name="vals">pixel array</param>
+		/// <returns>1 if the block has a single color, else 0</returns>
+		private int drawCheck (int x, int y, int[][] vals)
+		{
+			// A block that would extend past the last column or row gets no penalty.
+			if (x >= vals.GetLength(0) - 1)
+				return 0;
+			if (y >= vals[x].GetLength(0) - 1)
+				return 0;
+			// The method returns 1 when all four modules are light or all four are dark. In the
+			// second test, any light module gives 0, so only an all-dark block reaches 1.
+			if (!HasFlagBits (vals[x][y]) && !HasFlagBits (vals[x + 1][y]) && !HasFlagBits (vals[x][y + 1]) && !HasFlagBits (vals[x + 1][y + 1]))
+				return 1;
+			return !HasFlagBits (vals[x][y]) || !HasFlagBits (vals[x + 1][y]) || !HasFlagBits (vals[x][y + 1]) || !HasFlagBits (vals[x + 1][y + 1]) ? 0 : 1;
+		} //drawCheck
+
+
+		/// <summary>
+		/// Check if a finder-like pattern appears vertically
+		/// </summary>
+		/// <param name="row"></param>
+		/// <param name="col"></param>
+		/// <param name="vals"></param>
+		/// <returns></returns>
+		private bool checkVerticalPattern(int row, int col, int[][] vals){
+			// Seven modules must fit starting at this position; otherwise there is no match.
+			if(row>=vals.GetLength(0)-6){
+				return false;
+			}
+			bool result1 = true;
+			bool result2 = true;
+			// The 1:1:3:1:1 dark/light run must have a light module, or the symbol edge, on both
+			// sides to count as finder-like.
+			if(row==0) result1 = true; else result1 = !HasFlagBits(vals[row-1][col]);
+			if(row>=vals.GetLength(0)-7) result2 = true; else result2 = !HasFlagBits(vals[row+7][col]);
+			
+			if(		result1 && 
+				HasFlagBits(vals[row][col]) && 
+				!HasFlagBits(vals[row+1][col]) && 
+				HasFlagBits(vals[row+2][col]) && 
+				HasFlagBits(vals[row+3][col]) && 
+				HasFlagBits(vals[row+4][col]) && 
+				!HasFlagBits(vals[row+5][col]) && 
+				HasFlagBits(vals[row+6][col]) ){ 
+
+				return result2;
+			}
+			return false;
+			
+		} //checkVerticalPattern
+
+
+		/// <summary>
+		/// Check if a finder-like pattern appears horizontally
+		/// </summary>
+		/// <param name="row"></param>
+		/// <param name="col"></param>
+		/// <param name="vals"></param>
+		/// <returns></returns>
+		private bool checkHorizontalPattern(int row, int col, int[][] vals){
+			if(col>=vals[row].GetLength(0)-6){
+				return false;
+			}
+			bool result1 = true;
+			bool result2 = true;
+			if(col==0) result1 = true; else result1 = !HasFlagBits(vals[row][col-1]);
+			if(col>=vals[row].GetLength(0)-7) result2 = true; else result2 = !HasFlagBits(vals[row][col+7]);
+			
+			if(		result1 && 
+				HasFlagBits(vals[row][col]) && 
+				!HasFlagBits(vals[row][col+1]) && 
+				HasFlagBits(vals[row][col+2]) && 
+				HasFlagBits(vals[row][col+3]) && 
+				HasFlagBits(vals[row][col+4]) && 
+				!HasFlagBits(vals[row][col+5]) && 
+				HasFlagBits(vals[row][col+6]) ){ 
+
+				return result2;
+			}
+			return false;
+		} //checkHorizontalPattern
+
+
+		/// <summary>
+		/// calculate line weight on the X axis
+		/// </summary>
+		/// <param name="row"></param>
+		/// <param name="col"></param>
+		/// <param name="vals"></param>
+		/// <returns></returns>
+		private int calculateWeightLineX (int row, int col, int[][] vals)
+		{
+			// A run is counted only at its first module. A module that matches its predecessor
+			// returns 0, so each run contributes once.
+			if (row >= 1 && HasFlagBits (vals[row - 1][col]) == HasFlagBits (vals[row][col]))
+				return 0;
+			int i = 1;
+			// The run extends while modules keep the starting module's color. The result is the
+			// full run length, at least 1.
+			for (int j = row + 1; j < vals.GetLength(0); j++)
+			{
+				if (HasFlagBits (vals[j][col]) != HasFlagBits (vals[row][col]))
+					break;
+				i++;
+			}
+			return i;
+		} //calculateWeightLineX
+
+
+		/// <summary>
+		/// calculate line weight on the Y axis
+		/// </summary>
+		/// <param name="x"></param>
+		/// <param name="y"></param>
+		/// <param name="vals"></param>
+		/// <returns></returns>
+		private int calculateWeightLineY (int x, int y, int[][] vals)
+		{
+			if (y >= 1 && HasFlagBits (vals[x][y - 1]) == HasFlagBits (vals[x][y]))
+				return 0;
+			int i = 1;
+			for (int j = y + 1; j < vals[x].GetLength(0); j++)
+			{
+				if (HasFlagBits (vals[x][j]) != HasFlagBits (vals[x][y]))
+					break;
+				i++;
+			}
+			return i;
+		} //calculateWeightLineY
+
+
+		/// <summary>
+		/// calculate evaluation value
+		/// </summary>
+		/// <returns>index of the mask pattern with the lowest penalty</returns>
+		private int calculateBadness ()
+		{
+			// One score is kept per mask 0-7. ai1 scores long runs, ai2 2x2 blocks, ai3
+			// finder-like patterns and ai4 the dark-module balance.
+			int[] ai = new int[8];
+			int[] ai1 = new int[8];
+			int[] ai2 = new int[8];
+			int[] ai3 = new int[8];
+			int[] ai4 = new int[8];
+			for (int i = 0; i < 8; i++)
+			{
+				int[][] realvals = getPatternValue (i);
+				ai1[i] = 0;
+				ai2[i] = 0;
+				ai3[i] = 0;
+				ai4[i] = 0;
+				int j = 0;
+				for (int k = 0; k < width; k++)
+				{
+					for (int l = 0; l < height; l++)
+					{
+						if (HasFlagBits (realvals[k][l]))
+							j++;
+						
+						int i1 = calculateWeightLineX (k, l, realvals);
+						if (i1 > 5)
+							ai1[i] += 3 + (i1 - 5);
+						i1 = calculateWeightLineY (k, l, realvals);
+						if (i1 > 5)
+							ai1[i] += 3 + (i1 - 5);
+						
+						if (checkVerticalPattern (k, l, realvals))
+							ai3[i] += 40;
+						if (checkHorizontalPattern (k, l, realvals))
+							ai3[i] += 40;
+						
+						if (drawCheck (k, l, realvals) > 0)
+							ai2[i] += 3;
+					}
+				}
+				
+				int k1 = realvals.GetLength (0) * realvals[0].GetLength (0);
+				int l1 = 0;
+				// Integer percentage of dark modules. For example, 250 dark modules out of 441
+				// gives 56, which is 6 away from 50 and costs 10 points.
+				int i2 = 100 * j / k1;
+				if (i2 >= 50)
+					l1 = i2 - 50;
+				else if (i2 < 50)
+					l1 = 50 - i2;
+				// An exact multiple of 5 is reduced by one first, so a deviation of exactly 5
+				// costs nothing and 10 costs 10 points.
+				if (l1 % 5 == 0 && l1 > 0)
+					l1--;
+				l1 = (int) System.Math.Floor ((double) (l1 / 5));
+				ai4[i] += 10 * l1;
+			}
+			
+			int j1 = 0;
+			
+			for (int k1 = 0; k1 < 8; k1++)
+				ai[k1] = ai1[k1] + ai2[k1] + ai3[k1] + ai4[k1];
+			
+			// Strict comparison means that on a tie the lower mask index wins.
+			for (int j2 = 1; j2 < 8; j2++)
+			{
+				if (ai[j1] > ai[j2])
+					j1 = j2;
+			}
+			return j1;
+		} //calculateBadness
+
+
+		/// <summary>
+		/// Calculate pattern value
+		/// </summary>
+		/// <param name="i">pattern</param>
+		/// <returns>matrix</returns>
+		private int[][] getPatternValue (int i)
+		{
+			// The result is a separate copy, so each mask trial leaves vals unchanged.
+			int[][] realvals = new int[this.width][];
+			for (int j = 0; j < this.width; j++)
+				realvals[j] = new int[this.height];
+
+			for (int k = 0; k < this.width; k++)
+			{
+				for (int l = 0; l < this.height; l++)
+					realvals[k][l] = vals[k][l];
+			}
+			int val = 0;
+			for (int i1 = 0; i1 < this.width; i1++)
+			{
+				for (int j1 = 0; j1 < this.height; j1++)
+				{
+					if (i == 0)
+						val = (i1 + j1) % 2;
+					if (i == 1)
+						val = i1 % 2;
+					if (i == 2)
+						val = j1 % 3;
+					if (i == 3)
+						val = (i1 + j1) % 3;
+					// The operands are already integers, so Floor only restates integer division
+					// here.
+					if (i == 4)
+						val = (int)(System.Math.Floor((double) (i1 / 2)) + System.Math.Floor((double) (j1 / 3))) % 2;
+					if (i == 5)
+						val = i1 * j1 % 2 + i1 * j1 % 3;
+					if (i == 6)
+						val = (i1 * j1 % 2 + i1 * j1 % 3) % 2;
+					if (i == 7)
+						val = (i1 * j1 % 3 + (i1 + j1) % 2) % 2;
+					// A mask formula result of 0 means "invert this module". It is stored as val =
+					// 1 for the code below.
+					if (val == 0)
+						val = 1;
+					else
+						val = 0;
+					
+					bool flag = true;
+
+					// Only data-state cells (light, dark or unassigned) are masked. Function
+					// patterns, with values 1 to 6 and 32 to 96, are copied unchanged.
+					if (vals[j1][i1] == QR_VALUE_1)
+						flag = false;
+					if (vals[j1][i1] == QR_VALUE_2)
+						flag = false;
+					if (vals[j1][i1] == QR_VALUE_0)
+						flag = false;
+
+					if (!flag)
+					{
+						// An unassigned cell counts as light here, so any leftover module still
+						// receives the mask color.
+						if (!HasFlagBits (vals[j1][i1]))
+						{
+							if (val == 0)
+								realvals[j1][i1] = QR_VALUE_1;
+							else
+								realvals[j1][i1] = QR_VALUE_2;
+						}
+						else if (HasFlagBits (vals[j1][i1]))
+						{
+							if (val == 1)
+								realvals[j1][i1] = QR_VALUE_1;
+							else
+								realvals[j1][i1] = QR_VALUE_2;
+						}
+					}
+				}
+			}
+			
+			return realvals;
+		} //getPatternValue
+
+
+		/// <summary>
+		/// Draw filled box
+		/// </summary>
+		/// <param name="minx"></param>
+		/// <param name="miny"></param>
+		/// <param name="maxx"></param>
+		/// <param name="maxy"></param>
+		/// <param name="value"></param>
+		private void drawBoxWithCenter (int minx, int miny, int maxx, int maxy, int value)
+		{
+			for (int i = minx; i <= maxx; i++)
+			{
+				for (int j = miny; j <= maxy; j++)
+				{
+					SetModule (i, j, value);
+				}
+			}
+		} //drawBoxWithCenter
+
+
+		/// <summary>
+		/// Draw box line
+		/// </summary>
+		/// <param name="minx"></param>
+		/// <param name="miny"></param>
+		/// <param name="maxx"></param>
+		/// <param name="maxy"></param>
+		/// <param name="value"></param>
+		private void drawBox (int minx, int miny, int maxx, int maxy, int value)
+		{
+			if (miny == maxy)
+			{
+				for (int k = minx; k <= maxx; k++)
+					SetModule (k, miny, value);
+
+			}
+			else
+			{
+				for (int j = miny; j <= maxy; j++)
+					SetModule (minx, j, value);
+
+			}
+		} //drawBox
+
+
+		/// <summary>
+		/// Draw the format information
+		/// </summary>
+		/// <param name="matrix"></param>
+		/// <param name="value"></param>
+		internal void WriteFormatInfo (int[][] matrix, int value)
+		{
+			BitBuffer bs = new BitBuffer ();
+			// A value of -1 writes 15 zero bits, producing an all-light placeholder that reserves
+			// the format area.
+			if (value == -1)
+				bs.AppendBits (0, 15);
+			else
+				bs.AppendBits (System.Convert.ToInt32 (qrFormatPatterns[value], 2), 15);
+			for (int i = 0; i <= 7; i++)
+			{
+				// Bits are consumed from the end, so the least significant bit is placed first.
+				int j = bs.ReadBitsFromEnd (1);
+				if (j != 0)
+					j = QR_FORMAT_B;
+				else
+					j = QR_FORMAT_W;
+				// Row 6 is the timing pattern, so the bits for i = 6 and i = 7 are shifted down
+				// one row to skip it.
+				if (i <= 5)
+					this.SetModule (matrix, 8, i, j);
+				else
+					this.SetModule (matrix, 8, i + 1, j);
+				this.SetModule (matrix, width - 1 - i, 8, j);
+			}
+			
+			for (int l = 0; l < 7; l++)
+			{
+				int i1 = bs.ReadBitsFromEnd (1);
+				if (i1 != 0)
+					i1 = QR_FORMAT_B;
+				else
+					i1 = QR_FORMAT_W;
+				// The remaining 7 bits go up the lower left edge and along row 8 from column 7
+				// leftward. Column 6 (timing) is skipped because l = 1 maps to column 5.
+				this.SetModule (matrix, 8, this.height - 7 + l, i1);
+				if (l == 0)
+					this.SetModule (matrix, 7 - l, 8, i1);
+				else
+					this.SetModule (matrix, 6 - l, 8, i1);
+			}
+			
+			// This module is always dark, independent of the format bits.
+			this.SetModule (matrix, 8, this.height - 8, QR_FORMAT_B);
+		} //WriteFormatInfo
+
+
+		/// <summary>
+		/// Draw the version information
+		/// </summary>
+		/// <param name="version"></param>
+		/// <param name="erase"></param>
+		internal void WriteVersionInfo (int version, bool erase)
+		{
+			
+			// Only versions 7 and up carry version information.
+			if(version < 7) return;
+			BitBuffer bs1 = new BitBuffer();
+			if(erase){
+				bs1.AppendBits(0,18);
+			}else{
+				// qrGoodPatterns starts at version 7, so its index is version - 7, which runs from
+				// 0 to 33.
+				bs1.AppendBits(qrGoodPatterns[version - 7],18);
+			}
+			for(int i = 0;i<=17;i++){
+				int k = bs1.ReadBitsFromEnd(1);
+				if(k==1) k = QR_VERSION_B; else k = QR_VERSION_W;
+				// Each bit maps to a 3x6 block: i / 3 gives the position along the edge (0-5), and
+				// i % 3 gives the offset across it (0-2). The same bit is written into both
+				// mirrored blocks.
+				int j2 = i % 3;
+				int k2 = (int)System.Math.Floor((double) (i / 3));
+				SetModule(k2,height - 11 + j2, k);
+				SetModule(width - 11 + j2,k2, k);
+			}
+			
+		} //WriteVersionInfo
+
+
+		/// <summary>
+		/// Choose the mask pattern and draw the format and version information
+		/// </summary>
+		/// <param name="correction"></param>
+		internal void SelectMaskAndFormat (int correction)
+		{
+			int col = 0;
+			// Level bits as stored in the format word: L = 1, M = 0, Q = 3, H = 2. Any other value
+			// falls back to 0, the same as M.
+			if (correction == QRCode.CORRECTION_LEVEL_L) col = 1;
+			if (correction == QRCode.CORRECTION_LEVEL_M) col = 0;
+			if (correction == QRCode.CORRECTION_LEVEL_Q) col = 3;
+			if (correction == QRCode.CORRECTION_LEVEL_H) col = 2;
+			// The format index is level * 8 + mask. For example, Q with mask 5 gives 29.
+			col <<= 3;
+			// The mask is chosen while the format and version areas still hold their placeholders,
+			// so the scoring sees them in that state.
+			int patternIndex = calculateBadness ();
+			col |= patternIndex;
+			WriteFormatInfo (vals, col);
+
+			WriteVersionInfo (version, false);
+			// The final mask is applied last. Masking copies non-data cells unchanged, so the
+			// format and version modules just written keep their values.
+			this.vals = getPatternValue (patternIndex);
+		} //SelectMaskAndFormat
+
+
+		/// <summary>
+		/// Draw data strings
+		/// </summary>
+		/// <param name="dataValues"></param>
+		internal void PlaceDataBits (int[] dataValues)
+		{
+			// Two cursors each hold column, row and direction. The first starts in the rightmost
+			// column and the second one column to its left. Both start one step below the bottom
+			// row and move upward.
+			int[] curPos = new int[3];
+			int[] direction = new int[3];
+			int[] mode = null;
+
+			direction[0] = width - 1;
+			direction[1] = height;
+			direction[2] = -1;
+			
+			curPos[0] = width - 2;
+			curPos[1] = height;
+			curPos[2] = -1;
+			
+			bool right = true;
+			bool mark = false;
+			int i = 0;
+			
+			for (int j = 0; j < dataValues.Length && i >= 0; j++)
+			{
+				// Each value contributes its low 8 bits, most significant bit first: the shift
+				// yields 128 down to 1.
+				int bit = 256;
+
+				for (int k = 0; k <= 7; k++)
+				{
+					i++;
+					bit >>= 1;
+					mark = false;
+					
+					// The cursors alternate right, left, right… and each one advances on its own
+					// turn. Occupied modules are skipped until an unassigned one is found.
+					while (!mark)
+					{
+						if (right)
+						{
+							StepZigZag (direction);
+							mode = direction;
+						}
+						else
+						{
+							StepZigZag (curPos);
+							mode = curPos;
+						}
+						
+						if (vals[mode[0]][mode[1]] == QR_VALUE_0)
+							mark = true;
+						
+						// The toggle runs even when a module is found, so the next bit resumes
+						// with the other column of the pair.
+						right = !right;
+					}
+					
+					if ((dataValues[j] & bit) != 0)
+						SetModule (mode[0], mode[1], QR_VALUE_2);
+					else
+						SetModule (mode[0], mode[1], QR_VALUE_1);
+				}
+			}
+
+		} //PlaceDataBits
+
+
+		/// <summary>
+		/// Move the point position
+		/// </summary>
+		/// <param name="curPos"></param>
+		internal void StepZigZag (int[] curPos)
+		{
+			bool mark = false;
+			for (; !mark; mark = true)
+			{
+				int i = curPos[2];
+				curPos[1] = curPos[1] + i;
+				// When a cursor passes the top or bottom edge, it reverses direction and moves two
+				// columns left. From column 7 or 8 it moves three, jumping over the vertical
+				// timing pattern in column 6.
+				if (curPos[1] < 0)
+				{
+					curPos[1] = 0;
+					if (curPos[0] == 7 || curPos[0] == 8)
+						curPos[0] = curPos[0] - 3;
+					else
+						curPos[0] = curPos[0] - 2;
+					curPos[2] = 1;
+				}
+				if (curPos[1] >= this.height)
+				{
+					curPos[1] = this.height - 1;
+					if (curPos[0] == 7 || curPos[0] == 8)
+						curPos[0] = curPos[0] - 3;
+					else
+						curPos[0] = curPos[0] - 2;
+					curPos[2] = -1;
+				}
+			}
+		} //StepZigZag
+
+
+		/// <summary>
+		/// Print the matrix
+		/// </summary>
+		internal void PrintMatrix ()
+		{
+			for (int i=0; i<GetHeight(); i++)
+			{
+				Console.WriteLine ("");
+				for (int j=0; j<GetWidth(); j++)
+				{
+					if (IsFlaggedAt (j, i)) Console.Write ("X");
+					else Console.Write (".");
+				}
+			}
+		} //PrintMatrix
+
+		#endregion
+
+
+		internal int GetWidth ()
+		{
+			return width;
+		} //GetWidth
+
+
+		internal int GetHeight ()
+		{
+			return height;
+		} //GetHeight
+
+
+		internal bool IsFlaggedAt (int i, int j)
+		{
+			if (vals[i][j] == QR_VALUE_0)
+				return false;
+			// The high nibble marks dark modules (16, 32, …, 96). Unassigned cells (-1) are
+			// checked first because -1 would also pass the mask test.
+			return ((vals[i][j] & 0xf0) > 0);
+		} //IsFlaggedAt
+
+
+		internal bool HasFlagBits (int value)
+		{
+			if (value == QR_VALUE_0)
+				return false;
+			return ((value & 0xf0) > 0);
+		} //HasFlagBits
+	} //QRMatrix
+
+
+	#endregion
+
+	#region Bit Buffer
+	/// <summary>
+	/// BitBuffer handler
+	/// 
+	/// This file is part of QRCode10
+	/// </summary>
+	internal class BitBuffer
+	{
+		/// <summary>
+		/// Bits are stored as a string of '0' and '1' characters, first-appended bit first.
+		/// </summary>
+		protected string value = "";
+
+		#region Constructors
+
+		/// <summary>
+		/// Default Constructor
+		/// </summary>
+		public BitBuffer ()
+		{
+		} //BitBuffer
+
+		#endregion
+
+		#region Bit manager
+		/// <summary>
+		/// add bits
+		/// </summary>
+		/// <param name="bit"></param>
+		/// <param name="bitLength"></param>
+		public void AppendBits (int bit, int bitLength)
+		{
+			// Bits are appended most significant first. For example, AppendBits(5, 4) appends
+			// "0101". Bits above bitLength are ignored.
+			for (int i = bitLength - 1; i >= 0; i--)
+			{
+				int c = (int)System.Math.Pow (2, i);
+				if ((bit & c) == 0)
+					value += "0";
+				else
+					value += "1";
+			}
+		} //AppendBits
+		/// <summary>
+		/// Add a buffer
+		/// </summary>
+		/// <param name="bytes"></param>
+		public void AppendBuffer (BitBuffer bytes)
+		{
+			value += bytes.value;
+		} //AppendBuffer
+		/// <summary>
+		/// Return the buffer's lenght
+		/// </summary>
+		/// <returns></returns>
+		public int GetLength ()
+		{
+			return value.Length;
+		} //GetLength
+
+
+
+		/// <summary>
+		/// Read bits from Start
+		/// </summary>
+		/// <param name="bitLength"></param>
+		/// <returns></returns>
+		public int ReadBits (int bitLength)
+		{
+			// On an empty buffer this returns 1. A short read is padded on the right with '1'
+			// characters up to bitLength.
+			if (value.Length == 0) return 1;
+			string valueBis = "";
+			if (bitLength < value.Length)
+			{
+				valueBis = value.Substring (0, bitLength);
+				value = value.Substring (bitLength);
+			}
+			else
+			{
+				valueBis = value;
+				value = "";
+				for(;valueBis.Length < bitLength;valueBis += "1");
+			}
+			return convertToInt (valueBis);			
+		} //ReadBits
+
+
+		/// <summary>
+		/// Read bits from end
+		/// </summary>
+		/// <param name="bitLength"></param>
+		/// <returns></returns>
+		public int ReadBitsFromEnd (int bitLength)
+		{
+			// On an empty buffer this returns 0, and a short read returns only the remaining bits.
+			// An over-long read therefore yields zeros instead of failing.
+			if (value.Length == 0) return 0;
+			string valueBis = "";
+			if(bitLength < value.Length){
+				valueBis = value.Substring(value.Length - bitLength);
+				value = value.Substring(0, value.Length - bitLength);
+			}else{
+				valueBis = value;
+				value = "";
+			}
+			return convertToInt (valueBis);			
+		} //ReadBitsFromEnd
+
+
+		/// <summary>
+		/// Binary to decimal convertion
+		/// </summary>
+		/// <param name="num"></param>
+		/// <returns></returns>
+		private int convertToInt (string num)
+		{
+			return System.Convert.ToInt32 (num, 2);
+		} //convertToInt
+		#endregion
+	#endregion
+	} //BitBuffer class
+
+
+
+	#region Object collection
+	/// <summary>
+	/// ObjectCollection = implements an array of object
+	/// this file is part of QRCode10
+	/// </summary>
+	internal class ObjectCollection : System.Collections.ArrayList
+	{
+
+		/// <summary>
+		/// return an object by index
+		/// </summary>
+		/// <returns></returns>
+		public object GetItem (int index) 
+		{
+			return(this[index]);
+		}
+
+		/// <summary>
+		/// set the specified object to index
+		/// </summary>
+		/// <param name="o"></param>
+		public void SetItem (object o,int index)
+		{
+			this[index] = o;
+		}
+
+		/// <summary>
+		/// Add object into array
+		/// </summary>
+		/// <param name="o"></param>
+		public void AddItem (object o)
+		{
+			this.Add (o);
+		}
+
+		/// <summary>
+		/// Return the number of element in the array
+		/// </summary>
+		public int GetCount ()
+		{
+			return(this.Count);
+		}
+
+		/// <summary>
+		/// Clear the array
+		/// </summary>
+		public void ClearItems ()
+		{
+			this.Clear ();
+		}
+	} // End of ObjectCollection
+	#endregion
+} //QRCode namespace
+
+
+#region QRCode Encoder
+
+namespace Barcode.QRCode2
+{
+/// <summary>
+/// ===========================================================================
+/// ReedSolomonEncoder - computes the error correction codewords
+///
+/// This file is part of QRCode10
+/// ============================================================================
+/// </summary>
+internal partial class ReedSolomonEncoder
+{
+    // static fields
+    private static int[] gexp;
+    private static int[] glog;
+    private static int[] gexpOffset_1;
+    private static int[] gexpOffset7;
+    private static int[] gexpOffset10;
+    private static int[] gexpOffset13;
+    private static int[] gexpOffset15;
+    private static int[] gexpOffset16;
+    private static int[] gexpOffset17;
+    private static int[] gexpOffset18;
+    private static int[] gexpOffset20;
+    private static int[] gexpOffset22;
+    private static int[] gexpOffset24;
+    private static int[] gexpOffset26;
+    private static int[] gexpOffset28;
+    private static int[] gexpOffset30;
+    private static int[] gexpOffset32;
+    private static int[] gexpOffset34;
+    private static int[] gexpOffset36;
+    private static int[] gexpOffset40;
+    private static int[] gexpOffset42;
+    private static int[] gexpOffset44;
+    private static int[] gexpOffset46;
+    private static int[] gexpOffset48;
+    private static int[] gexpOffset50;
+    private static int[] gexpOffset52;
+    private static int[] gexpOffset54;
+    private static int[] gexpOffset56;
+    private static int[] gexpOffset58;
+    private static int[] gexpOffset60;
+    private static int[] gexpOffset62;
+    private static int[] gexpOffset64;
+    private static int[] gexpOffset66;
+    private static int[] gexpOffset68;
+
+    // instance fields
+    private int gexpSize = 255;
+    // static methods
+
+    private static int convertToPosRange (int i)
+    {
+        // This reduces a non-negative value modulo 255 for field exponents by folding (i >> 8) +
+        // (i & 0xff), which works because 256 leaves a remainder of 1 modulo 255. For example, 300
+        // becomes 45.
+        int j = i - 255;
+        i = j;
+        i = (j >> 8) + (i & 0xff);
+        int k;
+        for (; i >= 255; i = k , i = (k >> 8) + (i & 0xff))
+            k = i - 255;
+        return i;
+    }    // ReedSolomonEncoder.convertToPosRange
+
+    // instance methods
+
+
+    // ReedSolomonEncoder.ComputeCheckBytes
+    public void ComputeCheckBytes (int[] eightBitBytes, int j, int k)
+    {
+        // The generator table is chosen by the check-byte count k. Any count not listed falls back
+        // to the 68-entry table.
+        setGexpOffset (k);
+        // Data occupies indexes 0 to j-1, and check bytes are built in place at j to j+k-1. The
+        // inner loop reads index j+k, so the array needs at least j+k+1 elements.
+        for (int i = j; i < j + k; i++)
+            eightBitBytes[i] = 0;
+
+        for (int l = 0; l < j; l++)
+        {
+            // The feedback term is the data byte XORed with the current leading remainder byte.
+            // XOR is addition in the field.
+            int i1 = (short) (eightBitBytes[j] ^ eightBitBytes[l]);
+            for (int j1 = 0; j1 < k; j1++)
+                eightBitBytes[j + j1] = (short) (eightBitBytes[j + j1 + 1] ^ this.multiply (i1, gexpOffset_1[j1]));
+
+            eightBitBytes[j + k - 1] = this.multiply (i1, gexpOffset_1[k - 1]);
+        }
+
+    }  // ComputeCheckBytes
+
+
+    // ReedSolomonEncoder.calcModulo
+    private int calcModulo (int i, int j)
+    {
+        // In GF(2^8), addition and subtraction are both XOR.
+        int k = i ^ j;
+        return k;
+    }
+
+
+    // ReedSolomonEncoder.setGexpOffset
+    private void setGexpOffset (int i)
+    {
+        gexpOffset_1 = gexpOffset68;
+        if (i == 7)
+            gexpOffset_1 = gexpOffset7;
+        if (i == 10)
+            gexpOffset_1 = gexpOffset10;
+        if (i == 13)
+            gexpOffset_1 = gexpOffset13;
+        if (i == 15)
+            gexpOffset_1 = gexpOffset15;
+        if (i == 16)
+            gexpOffset_1 = gexpOffset16;
+        if (i == 17)
+            gexpOffset_1 = gexpOffset17;
+        if (i == 18)
+            gexpOffset_1 = gexpOffset18;
+        if (i == 20)
+            gexpOffset_1 = gexpOffset20;
+        if (i == 22)
+            gexpOffset_1 = gexpOffset22;
+        if (i == 24)
+            gexpOffset_1 = gexpOffset24;
+        if (i == 26)
+            gexpOffset_1 = gexpOffset26;
+        if (i == 28)
+            gexpOffset_1 = gexpOffset28;
+        if (i == 30)
+            gexpOffset_1 = gexpOffset30;
+        if (i == 32)
+            gexpOffset_1 = gexpOffset32;
+        if (i == 34)
+            gexpOffset_1 = gexpOffset34;
+        if (i == 36)
+            gexpOffset_1 = gexpOffset36;
+        if (i == 40)
+            gexpOffset_1 = gexpOffset40;
+        if (i == 42)
+            gexpOffset_1 = gexpOffset42;
+        if (i == 44)
+            gexpOffset_1 = gexpOffset44;
+        if (i == 46)
+            gexpOffset_1 = gexpOffset46;
+        if (i == 48)
+            gexpOffset_1 = gexpOffset48;
+        if (i == 50)
+            gexpOffset_1 = gexpOffset50;
+        if (i == 52)
+            gexpOffset_1 = gexpOffset52;
+        if (i == 54)
+            gexpOffset_1 = gexpOffset54;
+        if (i == 56)
+            gexpOffset_1 = gexpOffset56;
+        if (i == 58)
+            gexpOffset_1 = gexpOffset58;
+        if (i == 60)
+            gexpOffset_1 = gexpOffset60;
+        if (i == 62)
+            gexpOffset_1 = gexpOffset62;
+        if (i == 64)
+            gexpOffset_1 = gexpOffset64;
+        if (i == 66)
+            gexpOffset_1 = gexpOffset66;
+        if (i == 68)
+            gexpOffset_1 = gexpOffset68;
+    }
+}    // End Of ReedSolomonEncoder
+}   // End Of Namespace
+#endregion
