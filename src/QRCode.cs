@@ -56,10 +56,10 @@ namespace Barcode.QRCode2
 		/** <summary>Preferred version to encode (1 to 40)</summary> */
 		protected int preferredVersion = 1;
 
-		/** <summary>Array containing the position of control characters. not used </summary> */
+		/** <summary>Array holding, at the position of each ~e placeholder in the processed value, its ECI value.</summary> */
 		protected int[] controlChars = null;
 
-		/** <summary>Indicates no control character. Used to fill controlChars array. not used </summary> */
+		/** <summary>Indicates no control character. Used to fill controlChars array.</summary> */
 		private static int NoControlChar = -1;
 
 		/** <summary>Extended channel Interpretation or -1 (no ECI).</summary> */
@@ -707,7 +707,7 @@ namespace Barcode.QRCode2
 			{
 				bits = new BitBuffer();
 				WriteStructuredAppend(bits, codes);
-				WriteEci(bits);
+				WriteEci(bits, eci);
 				if (fnc1Mode == FNC1_MODE_FIRST) bits.AppendBits(ModeFnc1First, 4);
 				if (fnc1Mode == FNC1_MODE_SECOND)
 				{
@@ -722,7 +722,7 @@ namespace Barcode.QRCode2
 				if (autoConfigurate)
 				{
 					version = selectedVersion;
-					for (; version < 40; version++)
+					for (; version <= 40; version++)
 					{
 						if (capacityTable[version - 1][correctionLevel][CapCodewordsColumn] >= System.Math.Ceiling(bits.GetLength() / 8.0d))
 						{
@@ -1093,7 +1093,7 @@ namespace Barcode.QRCode2
 			return result;
 		}
 
-		internal void WriteEci(BitBuffer bits)
+		internal void WriteEci(BitBuffer bits, int eci)
 		{
 			if (eci > -1)
 			{
@@ -1193,6 +1193,12 @@ namespace Barcode.QRCode2
 			int[] modes = new int[checked((uint)codes.GetLength(0))];
 			while (index < codes.GetLength(0))
 			{
+				if (controlChars != null && controlChars[index] != NoControlChar)
+				{
+					modes[index++] = ModeEci;
+					mode = ENC_AUTO;
+					continue;
+				}
 				if (mode == ENC_AUTO)
 				{
 					if (IsKanji(codes[index])) mode = ENC_KANJI;
@@ -1260,6 +1266,7 @@ namespace Barcode.QRCode2
 				else if (modes[index] == ENC_BYTE) index = EncodeByte(codes, index, CountRun(index, modes, ENC_BYTE), version, bits);
 				else if (modes[index] == ENC_ALPHA) index = EncodeAlphanumeric(codes, index, CountRun(index, modes, ENC_ALPHA), version, bits);
 				else if (modes[index] == ENC_NUMERIC) index = EncodeNumeric(codes, index, CountRun(index, modes, ENC_NUMERIC), version, bits);
+				else if (modes[index] == ModeEci) WriteEci(bits, controlChars[index++]);
 		}
 
 		private int CountRun(int start, int[] modes, int encoding)

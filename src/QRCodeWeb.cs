@@ -150,10 +150,9 @@ namespace Barcode.QRCode2
 				image = "seltania" + rand.Next (100000) + ".gif";
 			}
 			imagePath = image;
-			// The backslash separator is hard-coded, so the directory is expected to use Windows
-			// path syntax.
+			// The directory and the file name are joined with the platform's separator.
 			if (_localImageDirectory.CompareTo ("") != 0)
-				imagePath = _localImageDirectory + @"\" + imagePath;
+				imagePath = _localImageDirectory + Path.DirectorySeparatorChar + imagePath;
 
 			FileInfo fileobj = new FileInfo (imagePath);
 
