@@ -1025,7 +1025,7 @@ namespace Barcode.QRCode2
 			remaining -= padding;
 			int capacity = capacityTable[version - 1][level][CapCodewordsColumn];
 			int[] data = new int[checked((uint)capacity)];
-			int used = bits.GetLength() / 8;
+			int used = (bits.GetLength() + 7) / 8;
 			if (capacity < used) throw new System.Exception("Too many codewords (" + used + ") for version " + version);
 			for (int i = 0; i < used; i++) data[i] = bits.ReadBits(8);
 			int pad = 236;

@@ -156,7 +156,7 @@ namespace Barcode.QRCode2.Tests
 		[InlineData(1, true, 1368, 27)]   // across the change at version 27
 		[InlineData(1, true, 2953, 40)]   // up to version 40
 		[InlineData(1, true, 2954, 0)]    // too long for version 40: no symbol
-		[InlineData(2, false, 100, 0)]    // too long for the preferred version: no symbol
+		[InlineData(3, false, 54, 0)]     // a few bits over the preferred version: no symbol
 		public void VersionIsChosenForValue(int preferred, bool auto, int length, int expected)
 		{
 			QRCode qr = NewQRCode(new string('a', length));
@@ -167,7 +167,7 @@ namespace Barcode.QRCode2.Tests
 			if (expected == 0) Assert.Null(result);
 			else Assert.Equal(qr.Code, result.Text);
 		}
-			[Fact]
+		[Fact]
 		public void EciWritesDesignator()
 		{
 			QRCode qr = NewQRCode("\u00C3\u00A9t\u00C3\u00A9");
