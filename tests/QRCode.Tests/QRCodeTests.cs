@@ -167,6 +167,7 @@ namespace Barcode.QRCode2.Tests
 			if (expected == 0) Assert.Null(result);
 			else Assert.Equal(qr.Code, result.Text);
 		}
+
 		[Fact]
 		public void EciWritesDesignator()
 		{
