@@ -6,6 +6,9 @@ using System.Windows.Forms;
 using Xunit;
 using ZXing;
 
+// Mono's Windows Forms and GDI+ are not safe to use from several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Barcode.QRCode2.Tests
 {
 	public class QRCodeTests
