@@ -770,6 +770,7 @@ namespace Barcode.QRCode2
 			catch (Exception e)
 			{
 				Console.WriteLine(e.Message);
+				symbol = null;
 				return;
 			}
 			g.Clear(barBackColor);
@@ -777,15 +778,17 @@ namespace Barcode.QRCode2
 
 			g.DrawString("Register at www.qrcodevendor.example", new Font(new FontFamily("Arial"), 10), new SolidBrush(BarForeColor), 0, 0);
 
+			SolidBrush moduleBrush = new SolidBrush(barForeColor);
 			for (int column = 0; column < symbol.GetWidth(); column++)
 			{
 				for (int row = 0; row < symbol.GetHeight(); row++)
 				{
 					int x = column * moduleSize;
 					int y = row * moduleSize;
-					if (symbol.HasFlagBits(symbol.GetModule(column, row))) g.FillRectangle(new SolidBrush(barForeColor), margin + x, margin + y, moduleSize, moduleSize);
+					if (symbol.HasFlagBits(symbol.GetModule(column, row))) g.FillRectangle(moduleBrush, margin + x, margin + y, moduleSize, moduleSize);
 				}
 			}
+			moduleBrush.Dispose();
 			currentX = margin + (symbol.GetWidth() * moduleSize);
 			currentY = margin + (symbol.GetHeight() * moduleSize);
 			int chance = random.Next();
@@ -831,7 +834,7 @@ namespace Barcode.QRCode2
 						{
 							if (next == 'e' || next == 'E')
 							{
-								if (index < length - 8)
+								if (index < length - 7)
 								{
 									string digits = text.Substring(index + 2, 6);
 									int value = 0;
@@ -878,25 +881,31 @@ namespace Barcode.QRCode2
 			return result;
 		}
 
-		/** <summary>Saves the barcode as files (only jpg, gif, png and bmp are currently supported)</summary> */
+		/** <summary>Saves the barcode as files (only jpg, gif, png and bmp are currently supported). Returns false for another format or when no symbol could be built.</summary> */
 		public bool saveToFile(string filename, string fformat)
 		{
+			fformat = fformat.ToUpperInvariant();
+			if (fformat != "JPEG" && fformat != "JPG" && fformat != "GIF" && fformat != "PNG" && fformat != "BMP") return false;
 			if (this.Size.Width == 0) this.Size = new System.Drawing.Size(300, 300);
 			if (this.Size.Height == 0) this.Size = new System.Drawing.Size(300, 300);
 			System.Drawing.Bitmap newImage = new Bitmap(this.Size.Width, this.Size.Height);
 			System.Drawing.Graphics newGfx = System.Drawing.Graphics.FromImage((Image)newImage);
 			paint(newGfx);
+			newGfx.Dispose();
 			if (this.Size.Width < currentX || this.Size.Height < currentY)
 			{
+				newImage.Dispose();
 				newImage = new Bitmap(currentX, currentY);
 				newGfx = System.Drawing.Graphics.FromImage((Image)newImage);
 				paint(newGfx);
+				newGfx.Dispose();
 			}
-			if (fformat == "JPEG") newImage.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
+			if (fformat == "JPEG" || fformat == "JPG") newImage.Save(filename, System.Drawing.Imaging.ImageFormat.Jpeg);
 			if (fformat == "GIF") newImage.Save(filename, System.Drawing.Imaging.ImageFormat.Gif);
 			if (fformat == "PNG") newImage.Save(filename, System.Drawing.Imaging.ImageFormat.Png);
 			if (fformat == "BMP") newImage.Save(filename, System.Drawing.Imaging.ImageFormat.Bmp);
-			return true;
+			newImage.Dispose();
+			return symbol != null;
 		}
 
 		/** <summary>Appends a module (square) to the barcode to be drawn.</summary> */
@@ -1199,6 +1208,7 @@ namespace Barcode.QRCode2
 					mode = ENC_AUTO;
 					continue;
 				}
+				if (!IsByte(codes[index]) && !IsKanji(codes[index])) throw new System.Exception("No mode encodes the character " + codes[index]);
 				if (mode == ENC_AUTO)
 				{
 					if (IsKanji(codes[index])) mode = ENC_KANJI;

@@ -147,7 +147,7 @@ namespace Barcode.QRCode2
 			if (imagePath.CompareTo ("") == 0)
 			{
 				//no file already created for this object
-				image = "seltania" + rand.Next (100000) + ".gif";
+				image = "seltania" + Guid.NewGuid ().ToString ("N") + ".gif";
 			}
 			imagePath = image;
 			// The directory and the file name are joined with the platform's separator.

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 using ZXing;
@@ -81,6 +82,7 @@ namespace Barcode.QRCode2.Tests
 			yield return new object[] { "GIF", ImageFormat.Gif };
 			yield return new object[] { "JPEG", ImageFormat.Jpeg };
 			yield return new object[] { "BMP", ImageFormat.Bmp };
+			yield return new object[] { "jpg", ImageFormat.Jpeg };
 		}
 
 		[Theory]
@@ -96,6 +98,15 @@ namespace Barcode.QRCode2.Tests
 				Assert.Equal("Hello QR 12345", Decode(bitmap).Text);
 			}
 			File.Delete(file);
+		}
+
+		[Fact]
+		public void SaveRefusesUnknownFormat()
+		{
+			string file = Path.GetTempFileName();
+			File.Delete(file);
+			Assert.False(NewQRCode("Hello QR 12345").saveToFile(file, "TIFF"));
+			Assert.False(File.Exists(file));
 		}
 
 		[Fact]
@@ -132,6 +143,18 @@ namespace Barcode.QRCode2.Tests
 			Assert.Equal(expected, SaveAndDecode(qr).Text);
 		}
 
+		[Fact]
+		public void AutoEncodingGivesNoSymbolForCharacterNoModeHolds()
+		{
+			// U+0416 is above 255 and no Shift-JIS kanji value.
+			QRCode qr = NewQRCode("A\u0416");
+			string file = Path.GetTempFileName();
+			Task<bool> save = Task.Run(() => qr.saveToFile(file, "PNG"));
+			Assert.True(save.Wait(10000));
+			Assert.False(save.Result);
+			File.Delete(file);
+		}
+
 		public static IEnumerable<object[]> Levels()
 		{
 			yield return new object[] { QRCode.CORRECTION_LEVEL_L, "L" };
@@ -165,7 +188,11 @@ namespace Barcode.QRCode2.Tests
 			QRCode qr = NewQRCode(new string('a', length));
 			qr.PreferredVersion = preferred;
 			qr.AutoConfigurate = auto;
-			Result result = SaveAndDecode(qr);
+			string file = Path.GetTempFileName();
+			bool saved = qr.saveToFile(file, "PNG");
+			Result result = Decode(file);
+			File.Delete(file);
+			Assert.Equal(expected != 0, saved);
 			Assert.Equal(expected, PaintedVersion(qr));
 			if (expected == 0) Assert.Null(result);
 			else Assert.Equal(qr.Code, result.Text);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Web.UI;
@@ -44,9 +45,24 @@ namespace Barcode.QRCode2.Tests
 		{
 			QRCodeWeb web = NewQRCodeWeb("WEB CONTROL");
 			string html = Render(web);
-			Assert.Matches("^seltania[0-9]+\\.gif$", web.ImageFile);
+			Assert.Matches("^seltania[0-9a-f]{32}\\.gif$", web.ImageFile);
 			Assert.Equal("<img src=\"img/" + web.ImageFile + "\"", Regex.Match(html, "<img src=\"[^\"]*\"").Value);
 			Assert.Equal("WEB CONTROL", QRCodeTests.Decode(Path.Combine(directory, web.ImageFile)).Text);
+		}
+
+		[Fact]
+		public void ControlsRenderToTheirOwnFiles()
+		{
+			// Among 1500 controls, names drawn from 100000 values would almost surely repeat.
+			HashSet<string> files = new HashSet<string>();
+			for (int i = 0; i < 1500; i++)
+			{
+				QRCodeWeb web = NewQRCodeWeb("1");
+				web.ModuleSize = 1;
+				Render(web);
+				files.Add(web.ImageFile);
+			}
+			Assert.Equal(1500, files.Count);
 		}
 
 		[Fact]
