@@ -18,15 +18,15 @@ namespace Barcode.QRCode2
 		/// <summary>
 		/// non valid value
 		/// </summary>
-		private static int QR_VALUE_0 = -1;
+		private static int QR_UNSET = -1;
 		/// <summary>
 		/// data module, white
 		/// </summary>
-		private static int QR_VALUE_1 = 0;
+		private static int QR_DATA_W = 0;
 		/// <summary>
 		/// data module, black
 		/// </summary>
-		private static int QR_VALUE_2 = 16;
+		private static int QR_DATA_B = 16;
 		/// <summary>
 		/// timing pattern, white
 		/// </summary>
@@ -69,9 +69,9 @@ namespace Barcode.QRCode2
 		private static int QR_VERSION_B = 96;
 
 		/// <summary>
-		/// coordinates of calibration modules
+		/// alignment pattern centers per version
 		/// </summary>
-		private int[][] QR_LOCATE_F = new int [][]
+		private int[][] QR_ALIGN_CENTERS = new int [][]
 						{ new int[1],
 						new int[]{ 1,0 },
 						new int[]{ 2,1,6,18 },
@@ -156,7 +156,7 @@ namespace Barcode.QRCode2
 		/// <summary>
 		/// version info patterns (from version 7)
 		/// </summary>
-		private int[] qrGoodPatterns = new int[]{ 
+		private int[] qrVersionPatterns = new int[]{ 
 													31892,
 													34236,
 													39577,
@@ -223,24 +223,24 @@ namespace Barcode.QRCode2
 		/// <param name="version">version of the symbol</param>
 		public QRMatrix (int width, int height, int version)
 		{
-			// The version selects a row in QR_LOCATE_F and the version-information pattern, so it
+			// The version selects a row in QR_ALIGN_CENTERS and the version-information pattern, so it
 			// must be between 1 and 40.
 			this.version = version;
 			vals = new int[width][];
 			for (int i=0; i<width; i++)
 			{
-				// Every module starts as QR_VALUE_0, meaning "not yet assigned". PlaceDataBits
+				// Every module starts as QR_UNSET, meaning "not yet assigned". PlaceDataBits
 				// later fills exactly the modules that are still in this state.
 				vals[i] = new int[height];
 				for (int j=0; j<height; j++)
-					vals[i][j] = QR_VALUE_0;
+					vals[i][j] = QR_UNSET;
 			}
 			this.height = height;
 			this.width = width;
 			for (int k=0; k<width; k++)
 			{
 				for (int l=0; l<height; l++)
-					vals[k][l] = QR_VALUE_0;	//point
+					vals[k][l] = QR_UNSET;	//point
 			}
 			// Drawing order matters. The finders come first so that drawAlignmentPattern can
 			// detect them and skip alignment centers that overlap them.
@@ -345,7 +345,7 @@ namespace Barcode.QRCode2
 			// Each row holds the version, a second number that is not used here, and then the
 			// alignment center coordinates from index 2 onward. The pattern is placed at every
 			// pairing of two centers. For version 1 the row has no centers, so nothing is drawn.
-			int[] pattern = QR_LOCATE_F[version];
+			int[] pattern = QR_ALIGN_CENTERS[version];
 			for(int i=2;i<pattern.GetLength(0);i++)
 				for(int j=2;j<pattern.GetLength(0);j++)
 					if(vals[pattern[j]][pattern[i]]!=QR_FINDER_W && vals[pattern[j]][pattern[i]]!=QR_FINDER_B)
@@ -617,11 +617,11 @@ namespace Barcode.QRCode2
 
 					// Only data-state cells (light, dark or unassigned) are masked. Function
 					// patterns, with values 1 to 6 and 32 to 96, are copied unchanged.
-					if (vals[j1][i1] == QR_VALUE_1)
+					if (vals[j1][i1] == QR_DATA_W)
 						flag = false;
-					if (vals[j1][i1] == QR_VALUE_2)
+					if (vals[j1][i1] == QR_DATA_B)
 						flag = false;
-					if (vals[j1][i1] == QR_VALUE_0)
+					if (vals[j1][i1] == QR_UNSET)
 						flag = false;
 
 					if (!flag)
@@ -631,16 +631,16 @@ namespace Barcode.QRCode2
 						if (!HasFlagBits (vals[j1][i1]))
 						{
 							if (val == 0)
-								realvals[j1][i1] = QR_VALUE_1;
+								realvals[j1][i1] = QR_DATA_W;
 							else
-								realvals[j1][i1] = QR_VALUE_2;
+								realvals[j1][i1] = QR_DATA_B;
 						}
 						else if (HasFlagBits (vals[j1][i1]))
 						{
 							if (val == 1)
-								realvals[j1][i1] = QR_VALUE_1;
+								realvals[j1][i1] = QR_DATA_W;
 							else
-								realvals[j1][i1] = QR_VALUE_2;
+								realvals[j1][i1] = QR_DATA_B;
 						}
 					}
 				}
@@ -761,9 +761,9 @@ namespace Barcode.QRCode2
 			if(erase){
 				bs1.AppendBits(0,18);
 			}else{
-				// qrGoodPatterns starts at version 7, so its index is version - 7, which runs from
+				// qrVersionPatterns starts at version 7, so its index is version - 7, which runs from
 				// 0 to 33.
-				bs1.AppendBits(qrGoodPatterns[version - 7],18);
+				bs1.AppendBits(qrVersionPatterns[version - 7],18);
 			}
 			for(int i = 0;i<=17;i++){
 				int k = bs1.ReadBitsFromEnd(1);
@@ -860,7 +860,7 @@ namespace Barcode.QRCode2
 							mode = curPos;
 						}
 						
-						if (vals[mode[0]][mode[1]] == QR_VALUE_0)
+						if (vals[mode[0]][mode[1]] == QR_UNSET)
 							mark = true;
 						
 						// The toggle runs even when a module is found, so the next bit resumes
@@ -869,9 +869,9 @@ namespace Barcode.QRCode2
 					}
 					
 					if ((dataValues[j] & bit) != 0)
-						SetModule (mode[0], mode[1], QR_VALUE_2);
+						SetModule (mode[0], mode[1], QR_DATA_B);
 					else
-						SetModule (mode[0], mode[1], QR_VALUE_1);
+						SetModule (mode[0], mode[1], QR_DATA_W);
 				}
 			}
 
@@ -947,7 +947,7 @@ namespace Barcode.QRCode2
 
 		internal bool IsFlaggedAt (int i, int j)
 		{
-			if (vals[i][j] == QR_VALUE_0)
+			if (vals[i][j] == QR_UNSET)
 				return false;
 			// The high nibble marks dark modules (16, 32, …, 96). Unassigned cells (-1) are
 			// checked first because -1 would also pass the mask test.
@@ -957,7 +957,7 @@ namespace Barcode.QRCode2
 
 		internal bool HasFlagBits (int value)
 		{
-			if (value == QR_VALUE_0)
+			if (value == QR_UNSET)
 				return false;
 			return ((value & 0xf0) > 0);
 		} //HasFlagBits
