@@ -247,14 +247,14 @@ namespace Barcode.QRCode2
 			drawFinderPattern (0, 0); 			// upper left corner
 			// These lines are the white separators on the inner edges of each finder. They use the
 			// alignment-white value, which data placement and masking never overwrite.
-			drawBox (7,0,7,7,QR_ALIGN_W);
-			drawBox (0,7,7,7,QR_ALIGN_W);
+			drawLine (7,0,7,7,QR_ALIGN_W);
+			drawLine (0,7,7,7,QR_ALIGN_W);
 			drawFinderPattern (width-7, 0);
-			drawBox (width-8,0,width-8,7,QR_ALIGN_W);
-			drawBox (width-8,7,width-1,7,QR_ALIGN_W);
+			drawLine (width-8,0,width-8,7,QR_ALIGN_W);
+			drawLine (width-8,7,width-1,7,QR_ALIGN_W);
 			drawFinderPattern (0, height-7);
-			drawBox (7,height-8,7,height-1,QR_ALIGN_W);
-			drawBox (0,height-8,7,height-8,QR_ALIGN_W);
+			drawLine (7,height-8,7,height-1,QR_ALIGN_W);
+			drawLine (0,height-8,7,height-8,QR_ALIGN_W);
 			drawAlignmentPattern (version);
 			// Format and version areas are first reserved with all-white placeholders so that data
 			// placement skips them. The real bits are written in SelectMaskAndFormat.
@@ -315,9 +315,9 @@ namespace Barcode.QRCode2
 		{
 			// This produces concentric 7x7 dark, 5x5 light and 3x3 dark squares. Each call
 			// overwrites the inside of the previous one.
-			drawBoxWithCenter (x,y,x+6,y+6,QR_FINDER_B);
-			drawBoxWithCenter (x+1,y+1,x+5,y+5,QR_FINDER_W);
-			drawBoxWithCenter (x+2,y+2,x+4,y+4,QR_FINDER_B);
+			drawFilledBox (x,y,x+6,y+6,QR_FINDER_B);
+			drawFilledBox (x+1,y+1,x+5,y+5,QR_FINDER_W);
+			drawFilledBox (x+2,y+2,x+4,y+4,QR_FINDER_B);
 		} //drawFinderPattern
 
 
@@ -326,14 +326,14 @@ namespace Barcode.QRCode2
 		/// </summary>
 		/// <param name="x">left</param>
 		/// <param name="y">top</param>
-		private void drawBox (int x, int y)
+		private void drawAlignmentBox (int x, int y)
 		{
 			// This produces a 5x5 alignment pattern: a dark ring, a light ring and a dark center,
 			// with (x, y) as its top-left corner.
-			drawBoxWithCenter (x,y,x+4,y+4,QR_ALIGN_B);
-			drawBoxWithCenter (x+1,y+1,x+3,y+3,QR_ALIGN_W);
-			drawBoxWithCenter (x+2,y+2,x+2,y+2,QR_ALIGN_B);
-		} //drawBox
+			drawFilledBox (x,y,x+4,y+4,QR_ALIGN_B);
+			drawFilledBox (x+1,y+1,x+3,y+3,QR_ALIGN_W);
+			drawFilledBox (x+2,y+2,x+2,y+2,QR_ALIGN_B);
+		} //drawAlignmentBox
 
 
 		/// <summary>
@@ -349,7 +349,7 @@ namespace Barcode.QRCode2
 			for(int i=2;i<pattern.GetLength(0);i++)
 				for(int j=2;j<pattern.GetLength(0);j++)
 					if(vals[pattern[j]][pattern[i]]!=QR_FINDER_W && vals[pattern[j]][pattern[i]]!=QR_FINDER_B)
-						drawBox(pattern[j]+1-3,pattern[i]+1-3);
+						drawAlignmentBox(pattern[j]-2,pattern[i]-2);
 		} //drawAlignmentPattern
 
 
@@ -360,7 +360,7 @@ namespace Barcode.QRCode2
 		/// <param name="y">col module</param>
 		/// <param name="vals">pixel array</param>
 		/// <returns>1 if the block has a single color, else 0</returns>
-		private int drawCheck (int x, int y, int[][] vals)
+		private int checkSameColorBlock (int x, int y, int[][] vals)
 		{
 			// A block that would extend past the last column or row gets no penalty.
 			if (x >= vals.GetLength(0) - 1)
@@ -372,7 +372,7 @@ namespace Barcode.QRCode2
 			if (!HasFlagBits (vals[x][y]) && !HasFlagBits (vals[x + 1][y]) && !HasFlagBits (vals[x][y + 1]) && !HasFlagBits (vals[x + 1][y + 1]))
 				return 1;
 			return !HasFlagBits (vals[x][y]) || !HasFlagBits (vals[x + 1][y]) || !HasFlagBits (vals[x][y + 1]) || !HasFlagBits (vals[x + 1][y + 1]) ? 0 : 1;
-		} //drawCheck
+		} //checkSameColorBlock
 
 
 		/// <summary>
@@ -490,122 +490,120 @@ namespace Barcode.QRCode2
 
 
 		/// <summary>
-		/// calculate evaluation value
+		/// Score each mask pattern
 		/// </summary>
 		/// <returns>index of the mask pattern with the lowest penalty</returns>
-		private int calculateBadness ()
+		private int selectMask ()
 		{
-			// One score is kept per mask 0-7. ai1 scores long runs, ai2 2x2 blocks, ai3
-			// finder-like patterns and ai4 the dark-module balance.
-			int[] ai = new int[8];
-			int[] ai1 = new int[8];
-			int[] ai2 = new int[8];
-			int[] ai3 = new int[8];
-			int[] ai4 = new int[8];
+			// One score is kept per mask 0-7: long runs, 2x2 blocks, finder-like patterns and the
+			// dark-module balance.
+			int[] penalty = new int[8];
+			int[] runPenalty = new int[8];
+			int[] blockPenalty = new int[8];
+			int[] finderPenalty = new int[8];
+			int[] balancePenalty = new int[8];
 			for (int i = 0; i < 8; i++)
 			{
-				int[][] realvals = getPatternValue (i);
-				ai1[i] = 0;
-				ai2[i] = 0;
-				ai3[i] = 0;
-				ai4[i] = 0;
-				int j = 0;
+				int[][] masked = applyMask (i);
+				runPenalty[i] = 0;
+				blockPenalty[i] = 0;
+				finderPenalty[i] = 0;
+				balancePenalty[i] = 0;
+				int dark = 0;
 				for (int k = 0; k < width; k++)
 				{
 					for (int l = 0; l < height; l++)
 					{
-						if (HasFlagBits (realvals[k][l]))
-							j++;
+						if (HasFlagBits (masked[k][l]))
+							dark++;
 						
-						int i1 = calculateWeightLineX (k, l, realvals);
-						if (i1 > 5)
-							ai1[i] += 3 + (i1 - 5);
-						i1 = calculateWeightLineY (k, l, realvals);
-						if (i1 > 5)
-							ai1[i] += 3 + (i1 - 5);
+						int run = calculateWeightLineX (k, l, masked);
+						if (run > 5)
+							runPenalty[i] += 3 + (run - 5);
+						run = calculateWeightLineY (k, l, masked);
+						if (run > 5)
+							runPenalty[i] += 3 + (run - 5);
 						
-						if (checkVerticalPattern (k, l, realvals))
-							ai3[i] += 40;
-						if (checkHorizontalPattern (k, l, realvals))
-							ai3[i] += 40;
+						if (checkVerticalPattern (k, l, masked))
+							finderPenalty[i] += 40;
+						if (checkHorizontalPattern (k, l, masked))
+							finderPenalty[i] += 40;
 						
-						if (drawCheck (k, l, realvals) > 0)
-							ai2[i] += 3;
+						if (checkSameColorBlock (k, l, masked) > 0)
+							blockPenalty[i] += 3;
 					}
 				}
 				
-				int k1 = realvals.GetLength (0) * realvals[0].GetLength (0);
-				int l1 = 0;
+				int total = masked.GetLength (0) * masked[0].GetLength (0);
+				int deviation = 0;
 				// Integer percentage of dark modules. For example, 250 dark modules out of 441
 				// gives 56, which is 6 away from 50 and costs 10 points.
-				int i2 = 100 * j / k1;
-				if (i2 >= 50)
-					l1 = i2 - 50;
-				else if (i2 < 50)
-					l1 = 50 - i2;
+				int darkPercent = 100 * dark / total;
+				if (darkPercent >= 50)
+					deviation = darkPercent - 50;
+				else if (darkPercent < 50)
+					deviation = 50 - darkPercent;
 				// An exact multiple of 5 is reduced by one first, so a deviation of exactly 5
 				// costs nothing and 10 costs 10 points.
-				if (l1 % 5 == 0 && l1 > 0)
-					l1--;
-				l1 = (int) System.Math.Floor ((double) (l1 / 5));
-				ai4[i] += 10 * l1;
+				if (deviation % 5 == 0 && deviation > 0)
+					deviation--;
+				deviation = deviation / 5;
+				balancePenalty[i] += 10 * deviation;
 			}
 			
-			int j1 = 0;
+			int best = 0;
 			
-			for (int k1 = 0; k1 < 8; k1++)
-				ai[k1] = ai1[k1] + ai2[k1] + ai3[k1] + ai4[k1];
+			for (int mask = 0; mask < 8; mask++)
+				penalty[mask] = runPenalty[mask] + blockPenalty[mask] + finderPenalty[mask] + balancePenalty[mask];
 			
 			// Strict comparison means that on a tie the lower mask index wins.
-			for (int j2 = 1; j2 < 8; j2++)
+			for (int mask = 1; mask < 8; mask++)
 			{
-				if (ai[j1] > ai[j2])
-					j1 = j2;
+				if (penalty[best] > penalty[mask])
+					best = mask;
 			}
-			return j1;
-		} //calculateBadness
+			return best;
+		} //selectMask
 
 
 		/// <summary>
 		/// Calculate pattern value
 		/// </summary>
-		/// <param name="i">pattern</param>
+		/// <param name="mask">mask pattern</param>
 		/// <returns>matrix</returns>
-		private int[][] getPatternValue (int i)
+		private int[][] applyMask (int mask)
 		{
 			// The result is a separate copy, so each mask trial leaves vals unchanged.
-			int[][] realvals = new int[this.width][];
+			int[][] masked = new int[this.width][];
 			for (int j = 0; j < this.width; j++)
-				realvals[j] = new int[this.height];
+				masked[j] = new int[this.height];
 
 			for (int k = 0; k < this.width; k++)
 			{
 				for (int l = 0; l < this.height; l++)
-					realvals[k][l] = vals[k][l];
+					masked[k][l] = vals[k][l];
 			}
 			int val = 0;
-			for (int i1 = 0; i1 < this.width; i1++)
+			for (int row = 0; row < this.width; row++)
 			{
-				for (int j1 = 0; j1 < this.height; j1++)
+				for (int column = 0; column < this.height; column++)
 				{
-					if (i == 0)
-						val = (i1 + j1) % 2;
-					if (i == 1)
-						val = i1 % 2;
-					if (i == 2)
-						val = j1 % 3;
-					if (i == 3)
-						val = (i1 + j1) % 3;
-					// The operands are already integers, so Floor only restates integer division
-					// here.
-					if (i == 4)
-						val = (int)(System.Math.Floor((double) (i1 / 2)) + System.Math.Floor((double) (j1 / 3))) % 2;
-					if (i == 5)
-						val = i1 * j1 % 2 + i1 * j1 % 3;
-					if (i == 6)
-						val = (i1 * j1 % 2 + i1 * j1 % 3) % 2;
-					if (i == 7)
-						val = (i1 * j1 % 3 + (i1 + j1) % 2) % 2;
+					if (mask == 0)
+						val = (row + column) % 2;
+					if (mask == 1)
+						val = row % 2;
+					if (mask == 2)
+						val = column % 3;
+					if (mask == 3)
+						val = (row + column) % 3;
+					if (mask == 4)
+						val = (row / 2 + column / 3) % 2;
+					if (mask == 5)
+						val = row * column % 2 + row * column % 3;
+					if (mask == 6)
+						val = (row * column % 2 + row * column % 3) % 2;
+					if (mask == 7)
+						val = (row * column % 3 + (row + column) % 2) % 2;
 					// A mask formula result of 0 means "invert this module". It is stored as val =
 					// 1 for the code below.
 					if (val == 0)
@@ -617,37 +615,37 @@ namespace Barcode.QRCode2
 
 					// Only data-state cells (light, dark or unassigned) are masked. Function
 					// patterns, with values 1 to 6 and 32 to 96, are copied unchanged.
-					if (vals[j1][i1] == QR_DATA_W)
+					if (vals[column][row] == QR_DATA_W)
 						flag = false;
-					if (vals[j1][i1] == QR_DATA_B)
+					if (vals[column][row] == QR_DATA_B)
 						flag = false;
-					if (vals[j1][i1] == QR_UNSET)
+					if (vals[column][row] == QR_UNSET)
 						flag = false;
 
 					if (!flag)
 					{
 						// An unassigned cell counts as light here, so any leftover module still
 						// receives the mask color.
-						if (!HasFlagBits (vals[j1][i1]))
+						if (!HasFlagBits (vals[column][row]))
 						{
 							if (val == 0)
-								realvals[j1][i1] = QR_DATA_W;
+								masked[column][row] = QR_DATA_W;
 							else
-								realvals[j1][i1] = QR_DATA_B;
+								masked[column][row] = QR_DATA_B;
 						}
-						else if (HasFlagBits (vals[j1][i1]))
+						else if (HasFlagBits (vals[column][row]))
 						{
 							if (val == 1)
-								realvals[j1][i1] = QR_DATA_W;
+								masked[column][row] = QR_DATA_W;
 							else
-								realvals[j1][i1] = QR_DATA_B;
+								masked[column][row] = QR_DATA_B;
 						}
 					}
 				}
 			}
 			
-			return realvals;
-		} //getPatternValue
+			return masked;
+		} //applyMask
 
 
 		/// <summary>
@@ -658,7 +656,7 @@ namespace Barcode.QRCode2
 		/// <param name="maxx"></param>
 		/// <param name="maxy"></param>
 		/// <param name="value"></param>
-		private void drawBoxWithCenter (int minx, int miny, int maxx, int maxy, int value)
+		private void drawFilledBox (int minx, int miny, int maxx, int maxy, int value)
 		{
 			for (int i = minx; i <= maxx; i++)
 			{
@@ -667,7 +665,7 @@ namespace Barcode.QRCode2
 					SetModule (i, j, value);
 				}
 			}
-		} //drawBoxWithCenter
+		} //drawFilledBox
 
 
 		/// <summary>
@@ -678,7 +676,7 @@ namespace Barcode.QRCode2
 		/// <param name="maxx"></param>
 		/// <param name="maxy"></param>
 		/// <param name="value"></param>
-		private void drawBox (int minx, int miny, int maxx, int maxy, int value)
+		private void drawLine (int minx, int miny, int maxx, int maxy, int value)
 		{
 			if (miny == maxy)
 			{
@@ -692,7 +690,7 @@ namespace Barcode.QRCode2
 					SetModule (minx, j, value);
 
 			}
-		} //drawBox
+		} //drawLine
 
 
 		/// <summary>
@@ -772,7 +770,7 @@ namespace Barcode.QRCode2
 				// i % 3 gives the offset across it (0-2). The same bit is written into both
 				// mirrored blocks.
 				int j2 = i % 3;
-				int k2 = (int)System.Math.Floor((double) (i / 3));
+				int k2 = i / 3;
 				SetModule(k2,height - 11 + j2, k);
 				SetModule(width - 11 + j2,k2, k);
 			}
@@ -797,14 +795,14 @@ namespace Barcode.QRCode2
 			col <<= 3;
 			// The mask is chosen while the format and version areas still hold their placeholders,
 			// so the scoring sees them in that state.
-			int patternIndex = calculateBadness ();
+			int patternIndex = selectMask ();
 			col |= patternIndex;
 			WriteFormatInfo (vals, col);
 
 			WriteVersionInfo (version, false);
 			// The final mask is applied last. Masking copies non-data cells unchanged, so the
 			// format and version modules just written keep their values.
-			this.vals = getPatternValue (patternIndex);
+			this.vals = applyMask (patternIndex);
 		} //SelectMaskAndFormat
 
 
@@ -817,20 +815,20 @@ namespace Barcode.QRCode2
 			// Two cursors each hold column, row and direction. The first starts in the rightmost
 			// column and the second one column to its left. Both start one step below the bottom
 			// row and move upward.
-			int[] curPos = new int[3];
-			int[] direction = new int[3];
-			int[] mode = null;
+			int[] leftCursor = new int[3];
+			int[] rightCursor = new int[3];
+			int[] cursor = null;
 
-			direction[0] = width - 1;
-			direction[1] = height;
-			direction[2] = -1;
+			rightCursor[0] = width - 1;
+			rightCursor[1] = height;
+			rightCursor[2] = -1;
 			
-			curPos[0] = width - 2;
-			curPos[1] = height;
-			curPos[2] = -1;
+			leftCursor[0] = width - 2;
+			leftCursor[1] = height;
+			leftCursor[2] = -1;
 			
 			bool right = true;
-			bool mark = false;
+			bool found = false;
 			int i = 0;
 			
 			for (int j = 0; j < dataValues.Length && i >= 0; j++)
@@ -843,25 +841,25 @@ namespace Barcode.QRCode2
 				{
 					i++;
 					bit >>= 1;
-					mark = false;
+					found = false;
 					
 					// The cursors alternate right, left, right… and each one advances on its own
 					// turn. Occupied modules are skipped until an unassigned one is found.
-					while (!mark)
+					while (!found)
 					{
 						if (right)
 						{
-							StepZigZag (direction);
-							mode = direction;
+							StepZigZag (rightCursor);
+							cursor = rightCursor;
 						}
 						else
 						{
-							StepZigZag (curPos);
-							mode = curPos;
+							StepZigZag (leftCursor);
+							cursor = leftCursor;
 						}
 						
-						if (vals[mode[0]][mode[1]] == QR_UNSET)
-							mark = true;
+						if (vals[cursor[0]][cursor[1]] == QR_UNSET)
+							found = true;
 						
 						// The toggle runs even when a module is found, so the next bit resumes
 						// with the other column of the pair.
@@ -869,9 +867,9 @@ namespace Barcode.QRCode2
 					}
 					
 					if ((dataValues[j] & bit) != 0)
-						SetModule (mode[0], mode[1], QR_DATA_B);
+						SetModule (cursor[0], cursor[1], QR_DATA_B);
 					else
-						SetModule (mode[0], mode[1], QR_DATA_W);
+						SetModule (cursor[0], cursor[1], QR_DATA_W);
 				}
 			}
 
@@ -884,32 +882,27 @@ namespace Barcode.QRCode2
 		/// <param name="curPos"></param>
 		internal void StepZigZag (int[] curPos)
 		{
-			bool mark = false;
-			for (; !mark; mark = true)
+			curPos[1] = curPos[1] + curPos[2];
+			// When a cursor passes the top or bottom edge, it reverses direction and moves two
+			// columns left. From column 7 or 8 it moves three, jumping over the vertical
+			// timing pattern in column 6.
+			if (curPos[1] < 0)
 			{
-				int i = curPos[2];
-				curPos[1] = curPos[1] + i;
-				// When a cursor passes the top or bottom edge, it reverses direction and moves two
-				// columns left. From column 7 or 8 it moves three, jumping over the vertical
-				// timing pattern in column 6.
-				if (curPos[1] < 0)
-				{
-					curPos[1] = 0;
-					if (curPos[0] == 7 || curPos[0] == 8)
-						curPos[0] = curPos[0] - 3;
-					else
-						curPos[0] = curPos[0] - 2;
-					curPos[2] = 1;
-				}
-				if (curPos[1] >= this.height)
-				{
-					curPos[1] = this.height - 1;
-					if (curPos[0] == 7 || curPos[0] == 8)
-						curPos[0] = curPos[0] - 3;
-					else
-						curPos[0] = curPos[0] - 2;
-					curPos[2] = -1;
-				}
+				curPos[1] = 0;
+				if (curPos[0] == 7 || curPos[0] == 8)
+					curPos[0] = curPos[0] - 3;
+				else
+					curPos[0] = curPos[0] - 2;
+				curPos[2] = 1;
+			}
+			if (curPos[1] >= this.height)
+			{
+				curPos[1] = this.height - 1;
+				if (curPos[0] == 7 || curPos[0] == 8)
+					curPos[0] = curPos[0] - 3;
+				else
+					curPos[0] = curPos[0] - 2;
+				curPos[2] = -1;
 			}
 		} //StepZigZag
 
