@@ -1197,12 +1197,13 @@ internal partial class ReedSolomonEncoder
         // This reduces a non-negative value modulo 255 for field exponents by folding (i >> 8) +
         // (i & 0xff), which works because 256 leaves a remainder of 1 modulo 255. For example, 300
         // becomes 45.
-        int j = i - 255;
-        i = j;
-        i = (j >> 8) + (i & 0xff);
-        int k;
-        for (; i >= 255; i = k , i = (k >> 8) + (i & 0xff))
-            k = i - 255;
+        i -= 255;
+        i = (i >> 8) + (i & 0xff);
+        while (i >= 255)
+        {
+            i -= 255;
+            i = (i >> 8) + (i & 0xff);
+        }
         return i;
     }    // ReedSolomonEncoder.convertToPosRange
 
@@ -1210,25 +1211,25 @@ internal partial class ReedSolomonEncoder
 
 
     // ReedSolomonEncoder.ComputeCheckBytes
-    public void ComputeCheckBytes (int[] eightBitBytes, int j, int k)
+    public void ComputeCheckBytes (int[] eightBitBytes, int dataCount, int checkCount)
     {
-        // The generator table is chosen by the check-byte count k. Any count not listed falls back
+        // The generator table is chosen by the check-byte count. Any count not listed falls back
         // to the 68-entry table.
-        setGexpOffset (k);
-        // Data occupies indexes 0 to j-1, and check bytes are built in place at j to j+k-1. The
-        // inner loop reads index j+k, so the array needs at least j+k+1 elements.
-        for (int i = j; i < j + k; i++)
+        setGexpOffset (checkCount);
+        // Data occupies indexes 0 to dataCount-1, and check bytes are built in place after it. The
+        // inner loop reads index dataCount+checkCount, so the array needs one more element.
+        for (int i = dataCount; i < dataCount + checkCount; i++)
             eightBitBytes[i] = 0;
 
-        for (int l = 0; l < j; l++)
+        for (int l = 0; l < dataCount; l++)
         {
             // The feedback term is the data byte XORed with the current leading remainder byte.
             // XOR is addition in the field.
-            int i1 = (short) (eightBitBytes[j] ^ eightBitBytes[l]);
-            for (int j1 = 0; j1 < k; j1++)
-                eightBitBytes[j + j1] = (short) (eightBitBytes[j + j1 + 1] ^ this.multiply (i1, gexpOffset_1[j1]));
+            int feedback = eightBitBytes[dataCount] ^ eightBitBytes[l];
+            for (int j1 = 0; j1 < checkCount; j1++)
+                eightBitBytes[dataCount + j1] = eightBitBytes[dataCount + j1 + 1] ^ this.multiply (feedback, gexpOffset_1[j1]);
 
-            eightBitBytes[j + k - 1] = this.multiply (i1, gexpOffset_1[k - 1]);
+            eightBitBytes[dataCount + checkCount - 1] = this.multiply (feedback, gexpOffset_1[checkCount - 1]);
         }
 
     }  // ComputeCheckBytes
