@@ -685,7 +685,7 @@ namespace Barcode.QRCode2
 		/* Returns an array of QR character values */
 		private int[] ToCodeArray(char[] chars)
 		{
-			int[] codes = new int[checked((uint)chars.GetLength(0))];
+			int[] codes = new int[chars.GetLength(0)];
 			for (int i = 0; i < chars.GetLength(0); i++) codes[i] = chars[i];
 			return codes;
 		}
@@ -712,7 +712,7 @@ namespace Barcode.QRCode2
 				if (fnc1Mode == FNC1_MODE_SECOND)
 				{
 					bits.AppendBits(ModeFnc1Second, 4);
-					bits.AppendBits((int)applicationIndicator, 8);
+					bits.AppendBits(applicationIndicator, 8);
 				}
 				if (encoding == ENC_AUTO) EncodeAuto(codes, selectedVersion, bits);
 				if (encoding == ENC_NUMERIC) EncodeNumeric(codes, 0, codes.GetLength(0), selectedVersion, bits);
@@ -810,7 +810,7 @@ namespace Barcode.QRCode2
 		/* <summary>Processes the ~~, ~d (character code) and ~e sequences. It sets the controlChars array.</summary> */
 		private string ProcessTildes(string text)
 		{
-			controlChars = new int[checked((uint)text.Length)];
+			controlChars = new int[text.Length];
 			int index = 0;
 			for (; index < controlChars.GetLength(0); index++) controlChars[index] = NoControlChar;
 			int ch = 0;
@@ -819,7 +819,7 @@ namespace Barcode.QRCode2
 			index = 0;
 			for (; index < length; index++)
 			{
-				ch = (int)text[index];
+				ch = text[index];
 				if (ch == 126)
 				{
 					if (index < length - 1)
@@ -889,14 +889,14 @@ namespace Barcode.QRCode2
 			if (this.Size.Width == 0) this.Size = new System.Drawing.Size(300, 300);
 			if (this.Size.Height == 0) this.Size = new System.Drawing.Size(300, 300);
 			System.Drawing.Bitmap newImage = new Bitmap(this.Size.Width, this.Size.Height);
-			System.Drawing.Graphics newGfx = System.Drawing.Graphics.FromImage((Image)newImage);
+			System.Drawing.Graphics newGfx = System.Drawing.Graphics.FromImage(newImage);
 			paint(newGfx);
 			newGfx.Dispose();
 			if (this.Size.Width < currentX || this.Size.Height < currentY)
 			{
 				newImage.Dispose();
 				newImage = new Bitmap(currentX, currentY);
-				newGfx = System.Drawing.Graphics.FromImage((Image)newImage);
+				newGfx = System.Drawing.Graphics.FromImage(newImage);
 				paint(newGfx);
 				newGfx.Dispose();
 			}
@@ -1033,7 +1033,7 @@ namespace Barcode.QRCode2
 			bits.AppendBits(0, padding);
 			remaining -= padding;
 			int capacity = capacityTable[version - 1][level][CapCodewordsColumn];
-			int[] data = new int[checked((uint)capacity)];
+			int[] data = new int[capacity];
 			int used = (bits.GetLength() + 7) / 8;
 			if (capacity < used) throw new System.Exception("Too many codewords (" + used + ") for version " + version);
 			for (int i = 0; i < used; i++) data[i] = bits.ReadBits(8);
@@ -1051,21 +1051,21 @@ namespace Barcode.QRCode2
 			for (int row = 0; row < ecBlockTable[version - 1].GetLength(0); row++) if (ecBlockTable[version - 1][row][EcLevelColumn] == level)
 					for (int block = 0; block < ecBlockTable[version - 1][row][EcBlockCountColumn]; block++)
 					{
-						int[] blockData = new int[checked((uint)(ecBlockTable[version - 1][row][EcBlockTotalColumn] + 1))];
+						int[] blockData = new int[ecBlockTable[version - 1][row][EcBlockTotalColumn] + 1];
 						for (int k = 0; k < ecBlockTable[version - 1][row][EcBlockDataColumn]; k++) blockData[k] = data[dataIndex++];
 						ecCount = ecBlockTable[version - 1][row][EcBlockTotalColumn] - ecBlockTable[version - 1][row][EcBlockDataColumn];
 						ReedSolomonEncoder encoder = new ReedSolomonEncoder();
 						encoder.ComputeCheckBytes(blockData, ecBlockTable[version - 1][row][EcBlockDataColumn], ecCount);
-						int[] dataPart = new int[checked((uint)ecBlockTable[version - 1][row][EcBlockDataColumn])];
+						int[] dataPart = new int[ecBlockTable[version - 1][row][EcBlockDataColumn]];
 						for (int k = 0; k < dataPart.GetLength(0); k++) dataPart[k] = blockData[k];
 						dataBlocks.AddItem(dataPart);
 						total += dataPart.GetLength(0);
-						int[] ecPart = new int[checked((uint)ecCount)];
+						int[] ecPart = new int[ecCount];
 						for (int k = 0; k < ecPart.GetLength(0); k++) ecPart[k] = blockData[ecBlockTable[version - 1][row][EcBlockDataColumn] + k];
 						ecBlocks.AddItem(ecPart);
 						total += ecPart.GetLength(0);
 					}
-			int[] result = new int[checked((uint)total)];
+			int[] result = new int[total];
 			int position = 0;
 			int outIndex = 0;
 			bool more = true;
@@ -1199,7 +1199,7 @@ namespace Barcode.QRCode2
 			int mode = ENC_AUTO;
 			int breakChar = 0;
 			int index = 0;
-			int[] modes = new int[checked((uint)codes.GetLength(0))];
+			int[] modes = new int[codes.GetLength(0)];
 			while (index < codes.GetLength(0))
 			{
 				if (controlChars != null && controlChars[index] != NoControlChar)
@@ -1293,9 +1293,8 @@ namespace Barcode.QRCode2
 
 		internal int EncodeNumeric(int[] codes, int start, int count, int version, BitBuffer bits)
 		{
-			int index = 0;
+			int index = start;
 			string digits = "";
-			index = start;
 			for (; index < count + start; index++)
 				if (IsNumeric(codes[index])) digits = digits + (char)codes[index];
 				else break;
@@ -1323,9 +1322,8 @@ namespace Barcode.QRCode2
 
 		internal int EncodeAlphanumeric(int[] codes, int start, int count, int version, BitBuffer bits)
 		{
-			int index = 0;
+			int index = start;
 			string chars = "";
-			index = start;
 			for (; index < count + start; index++)
 				if (IsAlphanumeric(codes[index])) chars = chars + (char)codes[index];
 				else break;
@@ -1370,10 +1368,9 @@ namespace Barcode.QRCode2
 
 		internal int EncodeKanji(int[] codes, int start, int count, int version, BitBuffer bits)
 		{
-			int[] kanji = new int[checked((uint)count)];
+			int[] kanji = new int[count];
 			int kanjiCount = 0;
-			int index = 0;
-			index = start;
+			int index = start;
 			for (; index < count + start; index++) if (IsKanji(codes[index])) kanji[kanjiCount++] = codes[index]; else break;
 			bits.AppendBits(ModeKanji, 4);
 			bits.AppendBits(kanjiCount, GetCharCountBits(version, 4));
@@ -1382,14 +1379,14 @@ namespace Barcode.QRCode2
 				if (kanji[i] >= 33088 && kanji[i] <= 40956)
 				{
 					int offset = kanji[i] - 33088;
-					int high = (int)System.Math.Floor((double)(offset / 256));
+					int high = offset / 256;
 					int low = offset % 256;
 					bits.AppendBits(high * 192 + low, 13);
 				}
 				if (kanji[i] >= 57408 && kanji[i] <= 60351)
 				{
 					int offset = kanji[i] - 49472;
-					int high = (int)System.Math.Floor((double)(offset / 256));
+					int high = offset / 256;
 					int low = offset % 256;
 					bits.AppendBits(high * 192 + low, 13);
 				}
