@@ -170,11 +170,11 @@ namespace Barcode.QRCode2
 			if (_imageHTMLPrefix.CompareTo ("") != 0)
 				html = _imageHTMLPrefix + image;
 
-			string html2 = "<img src=\"" + html + "\" ";
+			string tag = "<img src=\"" + html + "\" ";
 
-			html2 += " />";
+			tag += " />";
 
-			writer.Write (html2);
+			writer.Write (tag);
 
 		} //Render
 
@@ -184,28 +184,28 @@ namespace Barcode.QRCode2
 		/// </summary>
 		private void DeleteOldImages ()
 		{
-			string[] strRes;
+			string[] files;
 			// Without a local directory, the search uses the process's current directory. That
 			// matches where a relative image path is saved in Render.
-			string StringFileToseek = Environment.CurrentDirectory;
+			string directory = Environment.CurrentDirectory;
 			if (_localImageDirectory.CompareTo ("") != 0)
-				StringFileToseek = _localImageDirectory;
+				directory = _localImageDirectory;
 			// Only files that match this control's naming pattern are considered, so other GIF
 			// files in the directory are left alone.
-			strRes = System.IO.Directory.GetFiles (StringFileToseek, "seltania*.gif");
+			files = System.IO.Directory.GetFiles (directory, "seltania*.gif");
 
-			for (int i = 0; i < strRes.GetLength (0); i++)
+			for (int i = 0; i < files.GetLength (0); i++)
 			{
-				FileInfo filefound = new FileInfo (strRes[i]);
-				DateTime thedate = DateTime.Now;
+				FileInfo filefound = new FileInfo (files[i]);
+				DateTime now = DateTime.Now;
 				// A file expires once its last write time plus the retain time has passed. For
 				// example, with a retain time of 30 minutes, a file written at 10:00 is deleted on
 				// the first render after 10:30. With a retain time of 0, every matching file older
 				// than now is removed.
-				TimeSpan ts = thedate.Subtract (filefound.LastWriteTime.AddMinutes (_imageRetainTime));
-				if (ts.TotalMinutes > 0)
+				TimeSpan overdue = now.Subtract (filefound.LastWriteTime.AddMinutes (_imageRetainTime));
+				if (overdue.TotalMinutes > 0)
 				{
-					File.Delete (strRes[i]);
+					File.Delete (files[i]);
 				}
 			}
 		} //DeleteOldImages
